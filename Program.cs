@@ -13,7 +13,6 @@ using TMPro;
 public class Program
 {
     public readonly GameController game;
-    public readonly InputManager input;
     public readonly RobotController robot;
     private readonly MonoBehaviour[] scripts;
     private string shown;
@@ -51,7 +50,7 @@ public class Program
         game.correct = new GameObject("Correct").AddComponent<TextMeshProUGUI>();
         game.incorrect = new GameObject("Incorrect").AddComponent<TextMeshProUGUI>();
         game.averageTime = new GameObject("Average Time").AddComponent<TextMeshProUGUI>();
-        input = new GameObject("InputManager").AddComponent<InputManager>();
+        InputManager input = new GameObject("InputManager").AddComponent<InputManager>();
         input.controller = game;
         GameObject robotObject = new GameObject("Robot");
         robotObject.AddComponent<Rigidbody>();
