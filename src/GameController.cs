@@ -207,6 +207,13 @@ public class GameController : MonoBehaviour
         numIncorrect = 0;
         avgTime = 0;
         gameState = STATE.Start;
+        // A goal still red from the last game goes back, so the next game lights a new one and restarts the
+        // reaction stopwatch.
+        if (goalSelected)
+        {
+            SetColor(randomGoal, "Original");
+            goalSelected = false;
+        }
         startTime = DateTime.Now;
         newTime = startTime.AddMilliseconds(GetRandomNumber());
     }
@@ -226,9 +233,8 @@ public class GameController : MonoBehaviour
             avgTime /= timers.Count;
         }
         double avgTimeSeconds = avgTime / 1000.0;
-        // Truncated to two decimals, so 2 of 3 gives 66.66. With no selections this is 0/0, which
-        // yields NaN.
-        double accuracy = ((int)((double)numCorrect / (numCorrect + numIncorrect) * 10000)) / 100.0;
+        // Truncated to two decimals, so 2 of 3 gives 66.66. With no selections it is 0.
+        double accuracy = numCorrect + numIncorrect > 0 ? ((int)((double)numCorrect / (numCorrect + numIncorrect) * 10000)) / 100.0 : 0;
         string accuracyString = "Accuracy: " + accuracy + "%";
         string correctString = "Correct: " + numCorrect;
         string incorrectString = "Incorrect: " + numIncorrect;

@@ -55,6 +55,8 @@ public class InputManager : MonoBehaviour
         {
             if (Input.GetButtonDown("Triangle"))
             {
+                // A code left partly entered when the last game ended is not carried into the next.
+                keyStroke = "";
                 controller.Restart();
             }
         }

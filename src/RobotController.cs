@@ -41,21 +41,21 @@ public class RobotController : MonoBehaviour
         {
             fieldVectorAngle = (float)System.Math.Atan(fieldY / fieldX) + 0;
         }
-        else if (fieldX < 0 && fieldY > 0)
+        else if (fieldX < 0 && fieldY >= 0)
         {
-            fieldVectorAngle = (float)System.Math.Atan(fieldY / fieldX) + 90;
+            fieldVectorAngle = (float)System.Math.Atan(fieldY / fieldX) + (float)System.Math.PI;
         }
         else if (fieldX < 0 && fieldY < 0)
         {
-            fieldVectorAngle = (float)System.Math.Atan(fieldY / fieldX) + 180;
+            fieldVectorAngle = (float)System.Math.Atan(fieldY / fieldX) + (float)System.Math.PI;
         }
         else
         {
-            fieldVectorAngle = (float)System.Math.Atan(fieldY / fieldX) + 270;
+            fieldVectorAngle = (float)System.Math.Atan(fieldY / fieldX) + (float)(2 * System.Math.PI);
         }
 
         // eulerAngles.y is in degrees, while Atan, Cos and Sin work in radians.
-        float robotBearing = gameObject.transform.eulerAngles.y;
+        float robotBearing = gameObject.transform.eulerAngles.y * (float)System.Math.PI / 180;
 
         float robotVectorAngle = fieldVectorAngle - robotBearing;
 

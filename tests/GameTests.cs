@@ -147,15 +147,23 @@ public class GameTests
     {
         Program scene = Started("Square");
         Key(scene, Code(scene));
+        // The game ends with the next goal red and part of its code keyed, then the end screen waits.
+        Key(scene, Code(scene).Substring(0, 2));
         scene.Frame("Options");
+        Thread.Sleep(500);
         scene.Frame("Triangle");
         Assert.Equal(GameController.STATE.Start, scene.game.GetState());
         Assert.True(scene.game.startScreen.activeSelf);
         Assert.False(scene.game.endScreen.activeSelf);
+        Assert.Null(scene.RedGoal());
         scene.Frame("Square");
         scene.Frame("");
+        scene.Frame("");
+        Key(scene, Code(scene));
         scene.Frame("Options");
-        Assert.Equal("Correct: 0", scene.game.correct.text);
+        Assert.Equal("Correct: 1", scene.game.correct.text);
+        Assert.Equal("Incorrect: 0", scene.game.incorrect.text);
+        Assert.InRange(double.Parse(scene.game.averageTime.text.Split(' ')[2]), 0, 0.4);
     }
 
     [Fact]
