@@ -41,11 +41,7 @@ public class RobotController : MonoBehaviour
         {
             fieldVectorAngle = (float)System.Math.Atan(fieldY / fieldX) + 0;
         }
-        else if (fieldX < 0 && fieldY >= 0)
-        {
-            fieldVectorAngle = (float)System.Math.Atan(fieldY / fieldX) + (float)System.Math.PI;
-        }
-        else if (fieldX < 0 && fieldY < 0)
+        else if (fieldX < 0)
         {
             fieldVectorAngle = (float)System.Math.Atan(fieldY / fieldX) + (float)System.Math.PI;
         }
